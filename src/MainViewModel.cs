@@ -1,0 +1,205 @@
+using MvvmHelpers;
+using Plugin.Battery;
+using Xamarin.Essentials;
+using System;
+using Xamarin.Forms;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using System.Collections.ObjectModel;
+using System.Collections.Generic;
+
+
+namespace SampleBatteryInfo
+{
+    public class MainViewModel : ViewModelBase
+    {
+        public USBInfo mUSBInfo { get; set; }
+
+        public Dictionary<string, string> arrUSBDevices = new Dictionary<string, string>() { };
+
+        /// <summary>
+        /// Brightness to restore when full brightness is switched off; used only if the switch is
+        /// cleared before ever being set.
+        /// </summary>
+        float OldBrightness = 0.3f;
+
+
+        ObservableCollection<listDeviceItem> m_lstDevices;
+
+        public ObservableCollection<listDeviceItem> lstDevices
+        {
+            get { return m_lstDevices; }
+            set { SetProperty(ref m_lstDevices, value); }
+        }
+
+        bool StartVibrate = false;
+
+        /// <summary>
+        /// Setting true saves the current brightness and forces full brightness; setting false
+        /// restores the saved value.
+        /// </summary>
+        public bool _IsBrightnessChecked = false;
+        public bool IsBrightnessChecked
+        {
+            get { return _IsBrightnessChecked; }
+            set
+            {
+                SetProperty(ref _IsBrightnessChecked, value);
+                if (_IsBrightnessChecked)
+                {
+                    // A missing service implementation makes the next line throw.
+                    IAppService appservice = DependencyService.Get<IAppService>(); // returns `null` on GTK & WPF
+                    OldBrightness = appservice.SetBrightness(1);
+                }
+                else
+                {
+                    IAppService appservice = DependencyService.Get<IAppService>(); // returns `null` on GTK & WPF
+                    appservice.SetBrightness(OldBrightness);
+                }
+            }
+        }
+
+        public bool _IsTouchLightChecked = false;
+        public bool IsTouchLightChecked {
+            get { return _IsTouchLightChecked; }
+            set
+            {
+                SetProperty(ref _IsTouchLightChecked, value);
+                if (_IsTouchLightChecked)
+                {
+                    // TurnOnAsync is not awaited, so failures raised after its first await do not
+                    // reach these handlers.
+                    try
+                    {
+                        Xamarin.Essentials.Flashlight.TurnOnAsync();
+                    }
+                    catch (FeatureNotSupportedException fnsEx)
+                    {
+                        // Handle not supported on device exception
+                    }
+                    catch (PermissionException pEx)
+                    {
+                        // Handle permission exception
+                    }
+                    catch (Exception ex)
+                    {
+                        // Unable to turn on/off flashlight
+                    }
+                }
+                else
+                {
+                    // Not awaited and not wrapped, so a failure here goes unobserved.
+                    Xamarin.Essentials.Flashlight.TurnOffAsync();
+                }
+            }
+
+        }
+
+        public bool _IsVibrateChecked = false;
+        public bool IsVibrateChecked {
+            get { return _IsVibrateChecked; }
+            set
+            {
+                SetProperty(ref _IsVibrateChecked, value);
+                if (_IsVibrateChecked)
+                {
+                    // Each switch to true starts one more thread; turning it off and on again
+                    // within a second can leave two loops running until both see the flag cleared.
+                    StartVibrate = true;
+                    Thread mThread = new Thread(new ThreadStart(this.VibrateLoop));
+                    mThread.Start();
+                }
+                else
+                {
+                    StartVibrate = false;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Runs on a worker thread and vibrates once a second until StartVibrate turns false; the
+        /// flag is read at most one second late.
+        /// </summary>
+        void VibrateLoop()
+        {
+            while (StartVibrate)
+            {
+                try
+                {
+                    Vibration.Vibrate();
+                }
+                catch (FeatureNotSupportedException fnsEx)
+                {
+                    // Feature not supported on device
+                }
+                catch (PermissionException pEx)
+                {
+                    // Permission not granted
+                }
+                catch (Exception ex)
+                {
+                    // Unable to turn on / off
+                }
+                Thread.Sleep(1000);
+            }
+        }
+
+        public ICommand CommandItemTap => cmdItemTap ?? (cmdItemTap = new Command(async (p) => await ExecuteItemTap(p as string)));
+        ICommand cmdItemTap;
+
+        public ICommand CommandPermissionTap => cmdPermissionTap ?? (cmdPermissionTap = new Command(async (p) => await ExecutePermissionTap(p as string)));
+        ICommand cmdPermissionTap;
+
+        public async Task<bool> ExecuteItemTap(string id)
+        {
+            bool IsGraneted = false;
+
+            try
+            {
+                // Throws KeyNotFoundException for an unknown key, which the catch below absorbs.
+                _ = arrUSBDevices[id];
+
+                foreach (deviceinfo item in mUSBInfo.Devices)
+                    if (item.DeviceKey == id)
+                    {
+                        IsGraneted = true;
+                        break;
+                    }
+
+                // The result is true on every path, whether or not the key was found.
+                IsGraneted = true;
+            }
+            catch (Exception)
+            {
+                IsGraneted = true;
+            }
+
+            return IsGraneted;
+        }
+
+        public async Task<bool> ExecutePermissionTap(string id)
+        {
+            IUSB uSBServices = DependencyService.Get<IUSB>(); // returns `null` on GTK & WPF
+
+            // Throws NullReferenceException when no IUSB implementation is registered.
+            uSBServices.SetDevicePermission(id);
+
+            return true;
+        }
+        public object Flashlight { get; private set; }
+
+        public MainViewModel(INavigation navigation) : base(navigation)
+        {
+
+        }
+
+        public string USBDataText
+        {
+            get { return mUSBDataText; }
+            set { SetProperty(ref mUSBDataText, value); }
+        }
+
+        string mUSBDataText = "";
+    }
+}
