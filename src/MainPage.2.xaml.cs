@@ -70,7 +70,7 @@ namespace SampleBatteryInfo
                 }
 
                 UsbListView.ItemsSource = sender.lstDevices;
-                UsbListView.RefreshAvailable = true;
+                UsbListView.RefreshAllowed = true;
 
                 // The header must be a StackLayout, or the cast below throws.
                 if (UsbListView.Header != null)

@@ -27,7 +27,6 @@ using Xamarin.Essentials;
 
 namespace SampleBatteryInfo
 {
-    [XamlFilePath("MainPage.xaml")]
     public partial class MainPage : ContentPage
     {
         MainViewModel vm;
