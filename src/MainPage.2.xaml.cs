@@ -26,7 +26,7 @@ namespace SampleBatteryInfo
 
                 foreach (deviceinfo device in sender.mUSBInfo.Devices)
                 {
-                    tempUSBInfo += @"<h3>DeviceKey:" + WebUtility.HtmlEncode(device.DeviceKey) + @"</h3>";
+                    tempUSBInfo += @"<h3><a href=""#item_url_" + WebUtility.HtmlEncode(device.DeviceKey) + @""">DeviceKey:" + WebUtility.HtmlEncode(device.DeviceKey) + @"</a></h3>";
                     tempUSBInfo += @"DeviceId:" + WebUtility.HtmlEncode(device.DeviceId) + @"<br>";
                     tempUSBInfo += @"DeviceName:" + WebUtility.HtmlEncode(device.DeviceName) + @"<br>";
                     tempUSBInfo += @"DeviceProtocol:" + WebUtility.HtmlEncode(device.DeviceProtocol) + @"<br>";

@@ -31,10 +31,8 @@ namespace SampleBatteryInfo
     {
         MainViewModel vm;
 
-        public MainPage()
+        public MainPage() : this(null)
         {
-            InitializeComponent();
-
             BindingContext = vm = new MainViewModel(Navigation);
 
             //get battery info
@@ -65,6 +63,7 @@ namespace SampleBatteryInfo
                 (s) =>
                 {
                     GetBatteryInfo();
+                    vm.GetUSBInfo();
                 });
         }
 
@@ -130,6 +129,7 @@ namespace SampleBatteryInfo
         {
             base.OnAppearing();
             GetBatteryInfo();
+            vm.GetUSBInfo();
 
         }
 

@@ -178,6 +178,26 @@ namespace SampleBatteryInfo
             return IsGraneted;
         }
 
+        /// <summary>
+        /// Lists the attached devices with their permission status, then sends USBInfoChanged.
+        /// </summary>
+        public void GetUSBInfo()
+        {
+            IUSB uSBServices = DependencyService.Get<IUSB>(); // returns `null` on GTK & WPF
+
+            mUSBInfo = uSBServices.DeviceList(ref arrUSBDevices);
+            var devices = new ObservableCollection<listDeviceItem>();
+            foreach (deviceinfo device in mUSBInfo.Devices)
+                devices.Add(new listDeviceItem
+                {
+                    deviceKey = device.DeviceKey,
+                    deviceName = device.DeviceName,
+                    deviceStatus = uSBServices.IsDeviceGranted(device.DeviceKey) ? "granted" : "not granted"
+                });
+            lstDevices = devices;
+            MessagingCenter.Send(this, "USBInfoChanged");
+        }
+
         public async Task<bool> ExecutePermissionTap(string id)
         {
             IUSB uSBServices = DependencyService.Get<IUSB>(); // returns `null` on GTK & WPF
