@@ -58,10 +58,15 @@ public class PhoneTests
     }
 
     [Fact]
-    public void ButtonAndResumeReadAgain()
+    public void GetBatteryInfoReadsAgain()
     {
         WritePhone(22);
         Assert.Contains("Level: 22\n", Type("Get Battery Info"));
+    }
+
+    [Fact]
+    public void ResumeReadsAgain()
+    {
         WritePhone(33);
         Assert.Contains("Level: 33\n", Type("resume"));
     }
