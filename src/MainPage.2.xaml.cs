@@ -13,6 +13,8 @@ namespace SampleBatteryInfo
     [DesignTimeVisible(false)]
     public partial class MainPage : ContentPage
     {
+        EventHandler<WebNavigatingEventArgs> usbLinkHandler;
+
         public MainPage(INavigation navigation)
         {            
             InitializeComponent();
@@ -80,9 +82,9 @@ namespace SampleBatteryInfo
                         if (item is WebView)
                         {
                             WebView _myHTMLView = (WebView)item;
-                            // A new handler is attached on every message, so after several updates
-                            // one link tap runs the actions several times.
-                            _myHTMLView.Navigating += (s, e) =>
+                            // The handler of the previous message is taken off, so one link tap runs the actions once.
+                            _myHTMLView.Navigating -= usbLinkHandler;
+                            usbLinkHandler = (s, e) =>
                             {
                                 // Links ending in #item_url_<key> stand for device taps; the key
                                 // is the text after the last underscore, so a key containing an
@@ -109,6 +111,7 @@ namespace SampleBatteryInfo
                                     }
                                 }
                             };
+                            _myHTMLView.Navigating += usbLinkHandler;
                             ((WebView)item).Source = new HtmlWebViewSource { Html = tempUSBInfo };
                         }
                     }

@@ -185,6 +185,7 @@ namespace SampleBatteryInfo
 
             // Each request's reply is built by SendResponseAsync, and Concat sends replies
             // strictly one at a time in arrival order, so a slow reply delays every later client.
+            // A reply that fails (a client gone mid-response) is printed and the later ones still go out.
             tcpListener.ToHttpListenerObservable(cts.Token)
                 .Do(r =>
                 {
@@ -192,7 +193,8 @@ namespace SampleBatteryInfo
                     Console.WriteLine($"Remote Port: {r.RemoteIpEndPoint.Port}");
                     Console.WriteLine($"--------------***-------------");
                 })
-                .Select(r => Observable.FromAsync(() => SendResponseAsync(r, httpSender)))
+                .Select(r => Observable.FromAsync(() => SendResponseAsync(r, httpSender))
+                    .Catch((Exception ex) => { Console.WriteLine($"Exception: {ex}"); return Observable.Empty<Unit>(); }))
                 .Concat()
                 .Subscribe(
                     r => Console.WriteLine($"Reply sent."),
@@ -255,13 +257,11 @@ namespace SampleBatteryInfo
                         break;
                     case "":
                     case "/":
-                        // This body is not valid JSON by itself, so clients get a literal error
-                        // envelope they must treat as text.
-                        responseBody = "{\"Please select path\"}";
+                        responseBody = "\"Please select path\"";
                         responseBody = "{\"status\":\"error\"" + ",\"data\":" + responseBody + "}";
                         break;
                     default:
-                        responseBody = "{\"Invalid path\"}";
+                        responseBody = "\"Invalid path\"";
                         responseBody = "{\"status\":\"error\"" + ",\"data\":" + responseBody + "}";
 
                         break;

@@ -33,7 +33,8 @@ namespace SampleBatteryInfo
             set { SetProperty(ref m_lstDevices, value); }
         }
 
-        bool StartVibrate = false;
+        volatile bool StartVibrate = false;
+        volatile Thread mThread;
 
         /// <summary>
         /// Setting true saves the current brightness and forces full brightness; setting false
@@ -104,10 +105,10 @@ namespace SampleBatteryInfo
                 SetProperty(ref _IsVibrateChecked, value);
                 if (_IsVibrateChecked)
                 {
-                    // Each switch to true starts one more thread; turning it off and on again
-                    // within a second can leave two loops running until both see the flag cleared.
+                    // Each switch to true starts a new thread; a loop still running from before
+                    // sees that it is no longer mThread and ends.
                     StartVibrate = true;
-                    Thread mThread = new Thread(new ThreadStart(this.VibrateLoop));
+                    mThread = new Thread(new ThreadStart(this.VibrateLoop));
                     mThread.Start();
                 }
                 else
@@ -118,12 +119,12 @@ namespace SampleBatteryInfo
         }
 
         /// <summary>
-        /// Runs on a worker thread and vibrates once a second until StartVibrate turns false; the
-        /// flag is read at most one second late.
+        /// Runs on a worker thread and vibrates once a second until StartVibrate turns false or a
+        /// newer loop starts; both are read at most one second late.
         /// </summary>
         void VibrateLoop()
         {
-            while (StartVibrate)
+            while (StartVibrate && mThread == Thread.CurrentThread)
             {
                 try
                 {
@@ -157,7 +158,7 @@ namespace SampleBatteryInfo
 
             try
             {
-                // Throws KeyNotFoundException for an unknown key, which the catch below absorbs.
+                // Throws KeyNotFoundException for an unknown key, which the catch below turns into false.
                 _ = arrUSBDevices[id];
 
                 foreach (deviceinfo item in mUSBInfo.Devices)
@@ -166,13 +167,10 @@ namespace SampleBatteryInfo
                         IsGraneted = true;
                         break;
                     }
-
-                // The result is true on every path, whether or not the key was found.
-                IsGraneted = true;
             }
             catch (Exception)
             {
-                IsGraneted = true;
+                IsGraneted = false;
             }
 
             return IsGraneted;

@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Newtonsoft.Json;
@@ -43,8 +45,9 @@ public class PhoneTests
         return Program.Screen(App);
     }
 
-    static string Get(string path) => new HttpClient().GetStringAsync(
-        $"http://{Regex.Match(Program.Screen(App), @"\n(\d+\.\d+\.\d+\.\d+)\n").Groups[1].Value}:5899{path}").Result;
+    static string Host => Regex.Match(Program.Screen(App), @"\n(\d+\.\d+\.\d+\.\d+)\n").Groups[1].Value;
+
+    static string Get(string path) => new HttpClient().GetStringAsync($"http://{Host}:5899{path}").Result;
 
     [Fact]
     public void ReadingsShowWhenThePageAppears()
@@ -97,6 +100,14 @@ public class PhoneTests
     public void ServiceAnswersTheReadingsAndRefreshesTheLabels()
     {
         WritePhone(44);
+        // Clients that reset their connection while the request is read, and while its reply is sent.
+        foreach (var (request, wait) in new[] { ("GET /batt", 300), ("GET /battery HTTP/1.1\r\n\r\n", 0) })
+        {
+            using var client = new Socket(SocketType.Stream, ProtocolType.Tcp) { LingerState = new LingerOption(true, 0) };
+            client.Connect(Host, 5899);
+            client.Send(Encoding.ASCII.GetBytes(request));
+            Thread.Sleep(wait);
+        }
         Assert.Contains("{\"status\":\"OK\",\"data\":{\"RemainingChargePercent\":\"44\",\"Status\":\"Charging\",\"PowerSource\":\"Usb\",\"Temperature\":\"30.5\",\"CurrentNow\":\"512\",\"VoltageNow\":\"4105\"}}", Get("/battery"));
         Assert.Contains("Level: 44\n", Program.Screen(App));
     }
@@ -104,8 +115,8 @@ public class PhoneTests
     [Fact]
     public void ServiceAnswersAnErrorForNoPathAndAnUnknownPath()
     {
-        Assert.Contains("{\"status\":\"error\",\"data\":{\"Please select path\"}}", Get("/"));
-        Assert.Contains("{\"status\":\"error\",\"data\":{\"Invalid path\"}}", Get("/nothing"));
+        Assert.Contains("{\"status\":\"error\",\"data\":\"Please select path\"}", Get("/"));
+        Assert.Contains("{\"status\":\"error\",\"data\":\"Invalid path\"}", Get("/nothing"));
     }
 
     [Fact]
@@ -153,9 +164,12 @@ public class PhoneTests
     {
         WritePhone(50, "031", "032");
         Type("resume");
+        Type("resume");
+        int dialogs = Phone.Hardware.UsbPermissionDialogs;
         Type("Device 031");
         Type("#item_url_/dev/bus/usb/001/032");
         Type("#item_url_/dev/bus/usb/001/033");
+        Assert.Equal(dialogs + 2, Phone.Hardware.UsbPermissionDialogs);
         WritePhone(50, "031", "032", "033");
         var screen = Type("resume");
         Assert.Contains("USB: Device 031 - granted\n", screen);

@@ -64,6 +64,7 @@ namespace Phone
 
         public string SetDevicePermission(string strDeviceKey)
         {
+            Hardware.UsbPermissionDialogs++;
             granted.Add(strDeviceKey);
             return strDeviceKey;
         }

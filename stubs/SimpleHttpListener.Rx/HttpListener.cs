@@ -71,13 +71,22 @@ namespace SimpleHttpListener.Rx.Extension
                         var client = await listener.AcceptTcpClientAsync().ConfigureAwait(false);
                         var reader = new StreamReader(client.GetStream(), Encoding.ASCII);
                         // Request line: METHOD target HTTP/1.1; the headers that follow are not used.
-                        var requestLine = (await reader.ReadLineAsync().ConfigureAwait(false) ?? "").Split(' ');
+                        // A connection reset while its request is read is dropped like a malformed one.
+                        string[] requestLine;
+                        try
+                        {
+                            requestLine = (await reader.ReadLineAsync().ConfigureAwait(false) ?? "").Split(' ');
+                            while (!string.IsNullOrEmpty(await reader.ReadLineAsync().ConfigureAwait(false))) { }
+                        }
+                        catch (IOException)
+                        {
+                            requestLine = new string[0];
+                        }
                         if (requestLine.Length < 3)
                         {
                             client.Dispose();
                             continue;
                         }
-                        while (!string.IsNullOrEmpty(await reader.ReadLineAsync().ConfigureAwait(false))) { }
                         observer.OnNext(new HttpRequest
                         {
                             Path = requestLine[1].Split('?')[0],

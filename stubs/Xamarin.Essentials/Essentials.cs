@@ -35,11 +35,12 @@ namespace Xamarin.Essentials
 
 namespace Phone
 {
-    /// <summary>The stand-in phone's hardware: its screen's brightness, its torch and its vibrator.</summary>
+    /// <summary>The stand-in phone's hardware: its screen's brightness, its torch, its vibrator and the USB permission dialogs it showed.</summary>
     public static class Hardware
     {
         public static float Brightness;
         public static bool TorchOn;
         public static int Vibrations;
+        public static int UsbPermissionDialogs;
     }
 }
