@@ -103,20 +103,18 @@ namespace SampleBatteryInfo
                             vol = "N/A";
                             // iOS has no temperature, current or voltage readings, so those three
                             // labels are hidden instead of showing "N/A".
-                            batteryIsLow.IsVisible = false;
+                            batteryTemperature.IsVisible = false;
                             batteryCurrent.IsVisible = false;
-                            batteryCurrentAverage.IsVisible = false;
+                            batteryVoltage.IsVisible = false;
                             break;
                     }
 
                     batteryLevel.Text = "Level: " + remainingLevel;
                     batteryStatus.Text = "Status: " + status;
                     batteryChargeType.Text = "ChargeType: " + chargeType;
-                    // The label names do not match their content: batteryIsLow shows temperature
-                    // and batteryCurrentAverage shows voltage.
-                    batteryIsLow.Text = "Temperature: " + temperature;
+                    batteryTemperature.Text = "Temperature: " + temperature;
                     batteryCurrent.Text = "Current (mA): " + cur;
-                    batteryCurrentAverage.Text = "Voltage (mV): " + vol;
+                    batteryVoltage.Text = "Voltage (mV): " + vol;
                 });
             }
             catch (Exception)
