@@ -61,13 +61,13 @@ namespace SampleBatteryInfo
             }
         }
 
-        public bool _IsTouchLightChecked = false;
-        public bool IsTouchLightChecked {
-            get { return _IsTouchLightChecked; }
+        public bool _IsTorchlightChecked = false;
+        public bool IsTorchlightChecked {
+            get { return _IsTorchlightChecked; }
             set
             {
-                SetProperty(ref _IsTouchLightChecked, value);
-                if (_IsTouchLightChecked)
+                SetProperty(ref _IsTorchlightChecked, value);
+                if (_IsTorchlightChecked)
                 {
                     // TurnOnAsync is not awaited, so failures raised after its first await do not
                     // reach these handlers.
