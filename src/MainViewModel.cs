@@ -154,7 +154,7 @@ namespace SampleBatteryInfo
 
         public async Task<bool> ExecuteItemTap(string id)
         {
-            bool IsGraneted = false;
+            bool IsAttached = false;
 
             try
             {
@@ -164,16 +164,16 @@ namespace SampleBatteryInfo
                 foreach (deviceinfo item in mUSBInfo.Devices)
                     if (item.DeviceKey == id)
                     {
-                        IsGraneted = true;
+                        IsAttached = true;
                         break;
                     }
             }
             catch (Exception)
             {
-                IsGraneted = false;
+                IsAttached = false;
             }
 
-            return IsGraneted;
+            return IsAttached;
         }
 
         /// <summary>
@@ -181,16 +181,16 @@ namespace SampleBatteryInfo
         /// </summary>
         public void GetUSBInfo()
         {
-            IUSB uSBServices = DependencyService.Get<IUSB>(); // returns `null` on GTK & WPF
+            IUSB usbServices = DependencyService.Get<IUSB>(); // returns `null` on GTK & WPF
 
-            mUSBInfo = uSBServices.DeviceList(ref arrUSBDevices);
+            mUSBInfo = usbServices.DeviceList(ref arrUSBDevices);
             var devices = new ObservableCollection<listDeviceItem>();
             foreach (deviceinfo device in mUSBInfo.Devices)
                 devices.Add(new listDeviceItem
                 {
                     deviceKey = device.DeviceKey,
                     deviceName = device.DeviceName,
-                    deviceStatus = uSBServices.IsDeviceGranted(device.DeviceKey) ? "granted" : "not granted"
+                    deviceStatus = usbServices.IsDeviceGranted(device.DeviceKey) ? "granted" : "not granted"
                 });
             lstDevices = devices;
             MessagingCenter.Send(this, "USBInfoChanged");
@@ -198,10 +198,10 @@ namespace SampleBatteryInfo
 
         public async Task<bool> ExecutePermissionTap(string id)
         {
-            IUSB uSBServices = DependencyService.Get<IUSB>(); // returns `null` on GTK & WPF
+            IUSB usbServices = DependencyService.Get<IUSB>(); // returns `null` on GTK & WPF
 
             // Throws NullReferenceException when no IUSB implementation is registered.
-            uSBServices.SetDevicePermission(id);
+            usbServices.SetDevicePermission(id);
 
             return true;
         }
