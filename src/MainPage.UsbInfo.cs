@@ -79,11 +79,10 @@ namespace SampleBatteryInfo
                 {
                     foreach (var item in ((StackLayout)UsbListView.Header).Children)
                     {
-                        if (item is WebView)
+                        if (item is WebView htmlView)
                         {
-                            WebView _myHTMLView = (WebView)item;
                             // The handler of the previous message is taken off, so one link tap runs the actions once.
-                            _myHTMLView.Navigating -= usbLinkHandler;
+                            htmlView.Navigating -= usbLinkHandler;
                             usbLinkHandler = (s, e) =>
                             {
                                 // Links ending in #item_url_<key> stand for device taps; the key
@@ -111,8 +110,8 @@ namespace SampleBatteryInfo
                                     }
                                 }
                             };
-                            _myHTMLView.Navigating += usbLinkHandler;
-                            ((WebView)item).Source = new HtmlWebViewSource { Html = tempUSBInfo };
+                            htmlView.Navigating += usbLinkHandler;
+                            htmlView.Source = new HtmlWebViewSource { Html = tempUSBInfo };
                         }
                     }
 
