@@ -55,11 +55,11 @@ namespace SampleBatteryInfo
                 "\n\nFor more information about BRIVATRA Power Suite Pro, please download the software at:" +
                 "\n\nhttps://jalviria.example/download-center/";
 
-            TcpListenerTest("http://" + myIP);
+            StartBatteryService("http://" + myIP);
 
             //for MainPage appear. Solution for android battery info doesn't update
-            MessagingService.Current.Unsubscribe("OnAppear");
-            MessagingService.Current.Subscribe("OnAppear",
+            MessagingService.Current.Unsubscribe(MessageKeys.OnAppear);
+            MessagingService.Current.Subscribe(MessageKeys.OnAppear,
                 (s) =>
                 {
                     GetBatteryInfo();
@@ -165,7 +165,7 @@ namespace SampleBatteryInfo
         }
 
 
-        private void TcpListenerTest(String IP = "http://localhost")
+        private void StartBatteryService(String IP = "http://localhost")
         {
             try { 
             var host = new Uri(IP);

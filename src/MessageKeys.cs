@@ -55,7 +55,7 @@ namespace SampleBatteryInfo
 
         public const string CheckNotificationParam = "CheckNotificationParam";
 
-        public const string ImageUpated = "ImageUpdated";
+        public const string ImageUpdated = "ImageUpdated";
         public const string SortingChanged = "SortingChanged";
     }
 }
